@@ -2,6 +2,7 @@
 // command the control raises through SendFormDataMgr.QBSendFormCmd, and sends no mail.
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using WpfQBMailEdit;
@@ -85,14 +86,14 @@ namespace Example
             }
         }
 
-        // Orders the rows by the column's text, ascending, reversed when the same column comes again.
+        // Orders the rows by the column's value, ascending, reversed when the same column comes again.
         private static void Sort(int column)
         {
             sortedDescending = column == sortedColumn && !sortedDescending;
             sortedColumn = column;
-            Func<SendFormInfo, string> text = ColumnText(column);
+            Func<SendFormInfo, IComparable> value = ColumnValue(column);
             ObservableCollection<SendFormInfo> forms = QBSendForm.SendFormMgr.SendFormInfoObj;
-            SendFormInfo[] sorted = (sortedDescending ? forms.OrderByDescending(text, StringComparer.CurrentCulture) : forms.OrderBy(text, StringComparer.CurrentCulture)).ToArray();
+            SendFormInfo[] sorted = (sortedDescending ? forms.OrderByDescending(value) : forms.OrderBy(value)).ToArray();
             for (int i = 0; i < sorted.Length; i++)
             {
                 forms.Move(forms.IndexOf(sorted[i]), i);
@@ -100,7 +101,8 @@ namespace Example
             }
         }
 
-        private static Func<SendFormInfo, string> ColumnText(int column)
+        // Amounts and dates compare by value (invariant culture, month/day/year); the other columns by text.
+        private static Func<SendFormInfo, IComparable> ColumnValue(int column)
         {
             switch ((QBSendFormCmdArgs.Cmd)column)
             {
@@ -109,11 +111,11 @@ namespace Example
                 case QBSendFormCmdArgs.Cmd.enColumnSortNum:
                     return form => form.Data_No;
                 case QBSendFormCmdArgs.Cmd.enColumnSortDate:
-                    return form => form.Data_Date;
+                    return form => DateTime.Parse(form.Data_Date, CultureInfo.InvariantCulture);
                 case QBSendFormCmdArgs.Cmd.enColumnSortSendTo:
                     return form => form.Data_Name;
                 default:
-                    return form => form.Data_Amount;
+                    return form => decimal.Parse(form.Data_Amount, NumberStyles.Number, CultureInfo.InvariantCulture);
             }
         }
     }

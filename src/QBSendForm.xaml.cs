@@ -156,12 +156,11 @@ namespace WPFQBSendForms
 				g_NewFileattached = true;
 
 				int index = SendFormlist.SelectedIndex;
+				// With no row selected, an added or removed attachment is counted against the first
+				// row so the running total and the per-row size stay in step.
+				if (index == -1) { index = 0; }
 				if (e.IsAttachment == true)
 				{
-					// With no row selected, an added attachment is counted against the first row
-					// so the running total and the per-row size stay in step.
-					if (index == -1) { index = 0; }
-
 					// TotalFileSize and the row's FileSize must move together; the status text
 					// built below and the send checks read both.
 					SENDFORMMGR.TotalFileSize += e.FileSize;
@@ -1180,8 +1179,7 @@ namespace WPFQBSendForms
 			}
 			SetLableString();
 			SetSendCountLablestring();
-			// When nothing was selected, index is -1 here and ElementAt throws.
-			if ((SENDFORMMGR.SendFormInfoObj.Count > 0) && (SENDFORMMGR.SendFormInfoObj.ElementAt(index).Data_Check == true))
+			if ((SENDFORMMGR.SendFormInfoObj.Count > 0) && (index != -1) && (SENDFORMMGR.SendFormInfoObj.ElementAt(index).Data_Check == true))
 			{
 				SENDFORMMGR.TotalFileSize = 0;
 			}
