@@ -483,7 +483,7 @@ namespace WPFQBSendForms
 				if (calcMaxFileSize == true)
 				{
 					g_fileExceedPopUP = false;
-					if (PreFileSize > MaxFileSize)
+					if ((PreFileSize > MaxFileSize) && (SENDFORMMGR.SendFormInfoObj.Count > 0))
 					{
 						if (SENDFORMMGR.SendFormInfoObj.ElementAt(0).Data_Check == false)
 						{
@@ -1325,16 +1325,14 @@ namespace WPFQBSendForms
 				}
 				g_bGlobalCheckBoxClicked = false;
 				SendFormlist.Items.Refresh();
+				SENDFORMMGR.TotalFileSize = 0;
 				for (int i = 0; i < SENDFORMMGR.GetSendFormInfoList().Count; i++)
 				{
-					// TotalFileSize is added to rather than reset, and the loop stops at the first
-					// oversized row, so rows after it are not counted.
 					SENDFORMMGR.TotalFileSize = SENDFORMMGR.TotalFileSize + SENDFORMMGR.SendFormInfoObj.ElementAt(i).Msg.ElementAt(0).FileSize;
 					if (SENDFORMMGR.SendFormInfoObj.ElementAt(i).Msg.ElementAt(0).FileSize > (EmailContent.EmailMSG.MaxFileSize * 1024 * 1000))
 					{
 						SendBtn.IsEnabled = false;
 						g_fileExceedPopUP = false;
-						break;
 					}
 				}
 				SENDFORMMGR.SFfileSizeText = SENDFORMMGR.SFCalculateTimetoSendFiles(GetCheckedItemCount(), SENDFORMMGR.TotalFileSize);
