@@ -593,7 +593,7 @@ namespace WPFQBSendForms
 					{
 						g_fileExceedPopUP = true;
 						g_CurrentSelectionRowIndex = SendFormlist.SelectedIndex;
-						if ((SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex) != null) && (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Msg.ElementAt(0).FileSize > (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Msg.ElementAt(0).MaxFileSize * 1024 * 1000)) && (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Data_Check == true))
+						if ((SENDFORMMGR.SendFormInfoObj.ElementAtOrDefault(g_PrevSelectionRowIndex) != null) && (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Msg.ElementAt(0).FileSize > (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Msg.ElementAt(0).MaxFileSize * 1024 * 1000)) && (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Data_Check == true))
 						{
 							SendFormlist.SelectedIndex = g_PrevSelectionRowIndex;
 						}
@@ -835,7 +835,7 @@ namespace WPFQBSendForms
 					{
 						g_fileExceedPopUP = true;
 						g_CurrentSelectionRowIndex = SendFormlist.SelectedIndex;
-						if ((SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex) != null) && (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Msg.ElementAt(0).FileSize > (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Msg.ElementAt(0).MaxFileSize * 1024 * 1000)) && (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Data_Check == true))
+						if ((SENDFORMMGR.SendFormInfoObj.ElementAtOrDefault(g_PrevSelectionRowIndex) != null) && (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Msg.ElementAt(0).FileSize > (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Msg.ElementAt(0).MaxFileSize * 1024 * 1000)) && (SENDFORMMGR.SendFormInfoObj.ElementAt(g_PrevSelectionRowIndex).Data_Check == true))
 						{
 							SendFormlist.SelectedIndex = g_PrevSelectionRowIndex;
 						}
@@ -1559,7 +1559,7 @@ namespace WPFQBSendForms
                     }
                 }
 
-                if(AllItemsChecked)
+                if(AllItemsChecked && (g_foundCheckBox != null))
                 {
                     g_foundCheckBox.IsChecked = true;
                 }
