@@ -421,7 +421,7 @@ namespace WPFQBSendForms
 
 		private void RemoveAtPos(int i)
 		{
-			double prefileSize = 0;
+			double remainingTotalFileSize = 0;
 			bool calcMaxFileSize = false;
 			double PreFileSize = 0;
 			double MaxFileSize = 0;
@@ -438,11 +438,11 @@ namespace WPFQBSendForms
 					// For a checked row, the editor's current attachment size is taken off the
 					// running total once the removal succeeds.
 					calcMaxFileSize = true;
-					prefileSize = SENDFORMMGR.TotalFileSize - EmailContent.EmailMSG.FileSize;
+					remainingTotalFileSize = SENDFORMMGR.TotalFileSize - EmailContent.EmailMSG.FileSize;
 				}
 				else
 				{
-					prefileSize = SENDFORMMGR.TotalFileSize;
+					remainingTotalFileSize = SENDFORMMGR.TotalFileSize;
 				}
 				// The size checks below look at the first row, not the removed one.
 				PreFileSize = SENDFORMMGR.SendFormInfoObj.ElementAt(0).Msg.ElementAt(0).FileSize;
@@ -503,7 +503,7 @@ namespace WPFQBSendForms
 							EmailContent.changeAttachFileTextBlockColor(false);
 						}
 				}
-				SENDFORMMGR.TotalFileSize = prefileSize;
+				SENDFORMMGR.TotalFileSize = remainingTotalFileSize;
 				SENDFORMMGR.SFfileSizeText = SENDFORMMGR.SFCalculateTimetoSendFiles(GetCheckedItemCount(),SENDFORMMGR.TotalFileSize);
 				Cnt = SendFormlist.Items.Count;
 				if (Cnt > 0)
@@ -1271,7 +1271,7 @@ namespace WPFQBSendForms
 				}
 				SENDFORMMGR.TotalFileSize = SENDFORMMGR.TotalFileSize - SENDFORMMGR.SendFormInfoObj.ElementAt(index).Msg.ElementAt(0).FileSize;
 				SENDFORMMGR.SFfileSizeText = SENDFORMMGR.SFCalculateTimetoSendFiles(GetCheckedItemCount(),SENDFORMMGR.TotalFileSize);
-				double PreFileSize_4 = SENDFORMMGR.SendFormInfoObj.ElementAt(index).Msg.ElementAt(0).FileSize;
+				double PreFileSize = SENDFORMMGR.SendFormInfoObj.ElementAt(index).Msg.ElementAt(0).FileSize;
 				if (EmailContent.EmailMSG.FileSize <= (EmailContent.EmailMSG.MaxFileSize * 1024 * 1000))
 				{
 					EmailContent.changeAttachFileTextBlockColor(false);
@@ -1280,8 +1280,8 @@ namespace WPFQBSendForms
 				{
 					EmailContent.changeAttachFileTextBlockColor(true);
 				}
-				double MaxFileSize_4 = (SENDFORMMGR.SendFormInfoObj.ElementAt(index).Msg.ElementAt(0).MaxFileSize * 1024 * 1000);
-				if ((SendBtn.IsEnabled == false) && (PreFileSize_4 > MaxFileSize_4) && (SetSendBtnActive() == true))
+				double MaxFileSize = (SENDFORMMGR.SendFormInfoObj.ElementAt(index).Msg.ElementAt(0).MaxFileSize * 1024 * 1000);
+				if ((SendBtn.IsEnabled == false) && (PreFileSize > MaxFileSize) && (SetSendBtnActive() == true))
 				{
 					SendBtn.IsEnabled = true;
 				}
