@@ -529,14 +529,14 @@ namespace WPFQBSendForms
 
 		private Boolean ValidateFail()
 		{
-			Boolean fValid = false;
+			Boolean fInvalid = false;
 
 			if (!g_bfirstTime)
 				if (!g_bMultiplePopUp)
 				{
 					if (!EmailContent.ValidateFields())
 					{
-						fValid = true;
+						fInvalid = true;
 					}
 				}
 				else
@@ -544,9 +544,9 @@ namespace WPFQBSendForms
 					// While g_bMultiplePopUp is set the check reports failure without calling
 					// ValidateFields, so the forced reselection does not show a second validation
 					// popup.
-					fValid = true;
+					fInvalid = true;
 				}
-			return fValid;
+			return fInvalid;
 		}
 
         private void RefreshToAndCCEmailforNameUpdate(SendFormInfo updatedItem)
