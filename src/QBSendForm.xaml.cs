@@ -252,11 +252,9 @@ namespace WPFQBSendForms
 			EmailContent.EmailMSG.ShowBtnBrowse = true;
             EmailContent.bFromSendForms = true;
 
-			CheckBox foundCheckBox;
 			// The header check box lives in a DataTemplate, so it has no field of its own and is
 			// found by name in the visual tree; it may stay null.
-			foundCheckBox = FindChild<CheckBox>(this, "AllCheck");
-			g_foundCheckBox = foundCheckBox;
+			g_foundCheckBox = FindChild<CheckBox>(this, "AllCheck");
 
 			SetLableString();
 			SetSendCountLablestring();
@@ -308,8 +306,6 @@ namespace WPFQBSendForms
 		}
 		public void SetSendCountLablestring()
 		{
-			int itemCount = SendFormlist.Items.Count;
-
 			int checkedCount = GetCheckedItemCount();
 
 			Lable3text1.Text = checkedCount.ToString();
@@ -342,9 +338,7 @@ namespace WPFQBSendForms
 		
 		private void RemoveSelectedBtn_click(object sender, RoutedEventArgs e)
 		{
-			int itemCount = SendFormlist.Items.Count;
 			SendFormInfo si;
-			ListView bx;
 			int checkedItemCount = 0;
 
 			for (int j = SendFormlist.Items.Count - 1; j >= 0; j--)
@@ -386,10 +380,9 @@ namespace WPFQBSendForms
 				si = (SendFormInfo)SendFormlist.Items[loop];
 				if (si._Ischecked == true)
 				{
-					bx = SendFormlist;
 					// The row is first made the current edit target so its edits are applied
 					// before it is removed.
-					OnSelection_Changed_force(si, bx);
+					OnSelection_Changed_force(si, SendFormlist);
 					RemoveAtPos(loop);
 					checkedItemCount--;
 				}
