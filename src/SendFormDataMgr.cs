@@ -177,8 +177,8 @@ namespace WPFQBSendForms
                     // TotalDays is floored, while Hours and Minutes are components within the day.
                     // Days, hours and minutes therefore do not overlap.
                     string noOfDays = Math.Floor(Convert.ToDecimal(t.TotalDays)).ToString();
-                    string noOfHours = Math.Floor(Convert.ToDecimal(t.Hours)).ToString();
-                    string noOfMin = Math.Floor(Convert.ToDecimal(t.Minutes)).ToString();
+                    string noOfHours = t.Hours.ToString();
+                    string noOfMin = t.Minutes.ToString();
                     if (noOfDays.CompareTo("0") != 0)
                     {
                         estimateTime = noOfDays + " day";
