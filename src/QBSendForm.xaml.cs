@@ -294,8 +294,8 @@ namespace WPFQBSendForms
 
 			int checkedCount = GetCheckedItemCount();
 
-			text1.Text = checkedCount.ToString();
-			text2.Text = itemCount.ToString();
+			selectedCountText.Text = checkedCount.ToString();
+			totalCountText.Text = itemCount.ToString();
 
 			// The header box is ticked only when the list is non-empty and every row is checked;
 			// it is never cleared here.
@@ -308,7 +308,7 @@ namespace WPFQBSendForms
 		{
 			int checkedCount = GetCheckedItemCount();
 
-			Lable3text1.Text = checkedCount.ToString();
+			sendCountText.Text = checkedCount.ToString();
 		}
 		public void SetLableAllstring(bool value)
 		{
@@ -316,11 +316,11 @@ namespace WPFQBSendForms
 
 			if (value == true)
 			{
-				text1.Text = itemCount.ToString();
+				selectedCountText.Text = itemCount.ToString();
 			}
 			else
 			{
-				text1.Text = "0";
+				selectedCountText.Text = "0";
 			}
 		}
 		public void SetAllSendCountLablestring(bool value)
@@ -328,11 +328,11 @@ namespace WPFQBSendForms
 			int itemCount = SendFormlist.Items.Count;
 			if (value == true)
 			{
-				Lable3text1.Text = itemCount.ToString();
+				sendCountText.Text = itemCount.ToString();
 			}
 			else
 			{
-				Lable3text1.Text = "0";
+				sendCountText.Text = "0";
 			}
 		}
 		
